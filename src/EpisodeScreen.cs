@@ -216,7 +216,7 @@ public class EpisodeScreen : BaseGameScreen {
         mLockGUI = true;
         
         InAppPurchaseIOS.Instance.mOnOperationComplete += OnOperationComplete;
-        InAppPurchaseIOS.Instance.Buy("YOUR_UNLOCK_PRODUCT_ID");
+        InAppPurchaseIOS.Instance.Buy(OptionsManager.mLevelsOpenedId);
 
     }
     
@@ -270,7 +270,7 @@ public class EpisodeScreen : BaseGameScreen {
         mCurEpisode = _episodeNum;
         
         if (mCurEpisode > 0 && !EpisodeAvailable(_episodeNum) && !OptionsManager.Instance.mLevelsOpened) {
-            string price = InAppPurchaseIOS.Instance.GetIAPPrice("YOUR_UNLOCK_PRODUCT_ID");
+            string price = InAppPurchaseIOS.Instance.GetIAPPrice(OptionsManager.mLevelsOpenedId);
             // A "yes" here starts the same unlock purchase as the unlock button, through
             // DialogButtonClick.
             mYesNoDialog.SetData("You don't have enough stars. Earn more by playing the levels, or unlock all levels for " + price + ".");
@@ -295,7 +295,7 @@ public class EpisodeScreen : BaseGameScreen {
         if (mYesNoDialog.Active) {
             return;
         }
-        string price = InAppPurchaseIOS.Instance.GetIAPPrice("YOUR_UNLOCK_PRODUCT_ID");
+        string price = InAppPurchaseIOS.Instance.GetIAPPrice(OptionsManager.mLevelsOpenedId);
         mYesNoDialog.SetData("Unlock all levels for " + price + "?");
         mYesNoDialog.SetActive(true);
     }

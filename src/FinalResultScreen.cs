@@ -12,8 +12,8 @@ public class FinalResultScreen : BaseGameScreen {
       // class.
       mScreenData   =    new    GameScreenData();
 
-      // The counter starts from the total score stored in the current profile.
-      mFinalScore = ProfileManager.Instance.GetCurProfile().CurScores;
+      // The counter counts up to the total score stored in the current profile.
+      mCurScore = ProfileManager.Instance.GetCurProfile().CurScores;
     }
 
     public      void        Start() {

@@ -139,7 +139,7 @@ public class GameScreen : BaseGameScreen {
             // purchases don't stack handlers.
             InAppPurchaseIOS.Instance.mOnOperationComplete += OnOperationComplete;
             
-            InAppPurchaseIOS.Instance.Buy("com.example.app.instanthints");
+            InAppPurchaseIOS.Instance.Buy(OptionsManager.mTimerUnlockedId);
         }
 
         // Unhooked on either answer, because OnHintPressed subscribes again each time the dialog
@@ -247,6 +247,11 @@ public class GameScreen : BaseGameScreen {
                 CloseScreen();
                 break;
 
+            case "quit":
+                mScreenData.AddData("quit", true);
+                CloseScreen();
+                break;
+
             case "hint":
 				OnHintPressed();
                 break;
@@ -280,7 +285,7 @@ public class GameScreen : BaseGameScreen {
                 int _secs = _timeLeft - _mins * 60;
                 
                 string _text;
-                string   _price   =   InAppPurchaseIOS.Instance.GetIAPPrice(   "com.example.app.instanthints"   );
+                string   _price   =   InAppPurchaseIOS.Instance.GetIAPPrice(   OptionsManager.mTimerUnlockedId   );
 
                 if(   _mins  >  0   ) 
                     _text  =    string.Format(  "Your next hint will be available in {0} min {1} sec. Don't want to wait between hints? Removes the delay between hints for " + _price + "!",   _mins,  _secs   );

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class SlipperMaster : MonoBehaviour
+{
+	public void PlayAnimation()
+	{
+		if( animation != null )
+		{
+			animation.Play();
+		}
+	}
+}
