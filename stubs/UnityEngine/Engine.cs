@@ -33,6 +33,7 @@ namespace UnityEngine
         private static readonly List<Touch> mTouches = new List<Touch>();
         private static readonly Dictionary<(Type, string, int), MethodInfo> mMethods = new Dictionary<(Type, string, int), MethodInfo>();
         private static readonly ConcurrentQueue<string[]> mNativeMessages = new ConcurrentQueue<string[]>();
+        private static readonly HashSet<string> mErrors = new HashSet<string>();
         internal static bool mBuildingAsset;
         internal static MonoBehaviour mGuiOwner;
         internal static string mLevelToLoad;
@@ -64,6 +65,7 @@ namespace UnityEngine
             mToDestroy.Clear();
             mEvents.Clear();
             mTouches.Clear();
+            mErrors.Clear();
             Drawn = new List<DrawRecord>();
             mLevelToLoad = null;
             SceneLoaded = null;
@@ -202,7 +204,8 @@ namespace UnityEngine
             }
             catch (TargetInvocationException ex)
             {
-                Debug.LogError(ex.InnerException.ToString());
+                // Printed once, as the engine's console collapses a repeated error.
+                if (mErrors.Add(_mb.GetType().Name + _method + ex.InnerException.Message)) { Debug.LogError(ex.InnerException.ToString()); }
             }
             return true;
         }

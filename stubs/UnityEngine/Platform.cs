@@ -165,7 +165,7 @@ namespace UnityEngine
         public static void ScheduleLocalNotification(LocalNotification _notification)
         {
             mScheduled.Add(_notification);
-            Console.WriteLine("Notification scheduled for " + _notification.fireDate.ToString("u") + ": " + _notification.alertBody);
+            Console.WriteLine("Notification scheduled for " + _notification.fireDate.ToString("yyyy-MM-dd HH:mm") + ": " + _notification.alertBody);
         }
 
         public static void CancelAllLocalNotifications()
