@@ -1,0 +1,245 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts the game as the player does: a fresh engine, a fresh PlayerPrefs store and the first
+/// scene. Scenes are not written, so the objects a level or the main_menu scene holds are set up here
+/// when the engine loads that scene.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected const float mFrameTime = 1f / 30f;
+
+    protected GameObject mCoreObject;
+    protected Core mCore;
+    protected Level mLevel;
+    protected MainMenuManager mMainMenu;
+
+    protected GameTest()
+    {
+        Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+        File.Delete("PlayerPrefs.txt");
+        Boot();
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset(1024, 768);
+    }
+
+    /// <summary>A fresh start of the player; what PlayerPrefs saved survives it.</summary>
+    protected void Boot()
+    {
+        Engine.Reset(1024, 768);
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Engine.SceneLoaded = OnSceneLoaded;
+        mCoreObject = Player.BuildFirstScene();
+        mCore = mCoreObject.GetComponent<Core>();
+        Frame();
+    }
+
+    protected void Frame(int _count = 1)
+    {
+        for (int i = 0; i < _count; ++i) { Engine.Frame(mFrameTime); }
+    }
+
+    /// <summary>Runs frames for _seconds of game time.</summary>
+    protected void Run(float _seconds)
+    {
+        Frame(Mathf.Max(1, (int)Math.Ceiling(_seconds / mFrameTime)));
+    }
+
+    /// <summary>Runs frames until _done, giving up after ten seconds of wall time.</summary>
+    protected void RunUntil(Func<bool> _done)
+    {
+        DateTime end = DateTime.Now.AddSeconds(10);
+        while (!_done())
+        {
+            Assert.True(DateTime.Now < end, "timed out");
+            Frame();
+            System.Threading.Thread.Sleep(2);
+        }
+    }
+
+    protected T Current<T>() where T : BaseGameScreen
+    {
+        return mCoreObject.GetComponents<BaseGameScreen>().OfType<T>().FirstOrDefault();
+    }
+
+    protected BaseGameScreen CurrentScreen
+    {
+        get { return mCoreObject.GetComponents<BaseGameScreen>().FirstOrDefault(); }
+    }
+
+    protected void WaitFor<T>() where T : BaseGameScreen
+    {
+        RunUntil(() => Current<T>() != null && Drawn().Length > 0);
+        Run(0.5f);
+    }
+
+    protected DrawRecord[] Drawn(string _owner = null)
+    {
+        return Engine.Drawn.Where(d => _owner == null || d.owner == _owner).ToArray();
+    }
+
+    protected bool OnScreen(string _name) { return Drawn(_name).Length > 0; }
+
+    protected string TextOf(string _name) { return Drawn(_name).Last().text; }
+
+    /// <summary>Presses and releases the element of that name drawn last frame, as the player does.</summary>
+    protected void Click(string _name, float _hold = 0f)
+    {
+        DrawRecord[] drawn = Drawn(_name);
+        Assert.True(drawn.Length > 0, _name + " is not on screen");
+        Vector2 centre = drawn.Last().rect.center;
+        Vector2 point = new Vector2(centre.x, Screen.height - centre.y);
+        Engine.Mouse(EventType.MouseDown, point);
+        Frame();
+        if (_hold > 0f) { Run(_hold); }
+        Engine.Mouse(EventType.MouseUp, point);
+        Frame();
+    }
+
+    protected void Tap(Vector2 _screenPoint)
+    {
+        Engine.Mouse(EventType.MouseDown, _screenPoint);
+        Frame();
+        Engine.Mouse(EventType.MouseUp, _screenPoint);
+        Frame();
+    }
+
+    protected void ToMainMenu()
+    {
+        WaitFor<StartScreen>();
+    }
+
+    /// <summary>Play from the main menu to the level picker of episode 0, past the comics the first time.</summary>
+    protected void ToLevels()
+    {
+        ToMainMenu();
+        Click("Play");
+        RunUntil(() => Current<ComicsScreen>() != null || Current<EpisodeScreen>() != null);
+        if (Current<ComicsScreen>() != null) { Tap(new Vector2(512, 384)); }
+        WaitFor<EpisodeScreen>();
+        Run(1f);
+        Tap(new Vector2(512, 384));
+        WaitFor<LevelsScreen>();
+    }
+
+    /// <summary>From the level picker into level 1 of episode 0.</summary>
+    protected void ToLevel(string _button = "level1")
+    {
+        Click(_button);
+        WaitFor<GameScreen>();
+    }
+
+    /// <summary>Drags from the ravel towards the camera and lets go: a kick of full strength.</summary>
+    protected void Kick()
+    {
+        Engine.Mouse(EventType.MouseDown, new Vector2(512, 384));
+        Frame();
+        Engine.Mouse(EventType.MouseDrag, new Vector2(512, 200));
+        Frame();
+        Engine.Mouse(EventType.MouseUp, new Vector2(512, 200));
+        Frame();
+    }
+
+    /// <summary>The ravel reaches the kitten: the engine's trigger messages to both.</summary>
+    protected void Catch()
+    {
+        mLevel.mRavel.transform.position = mLevel.mKitten.transform.position;
+        mLevel.mRavel.SendMessage("OnTriggerEnter", mLevel.mKitten.collider);
+        mLevel.mKitten.SendMessage("OnTriggerEnter", mLevel.mRavel.collider);
+    }
+
+    private void OnSceneLoaded(string _scene)
+    {
+        if (_scene == "main_menu") { mMainMenu = BuildMainMenu(); }
+        else if (_scene.StartsWith("level_")) { mLevel = new Level(); }
+    }
+
+    /// <summary>What a level scene holds: the level root with the GameManager, a floor, the ravel with its
+    /// touch area and the kitten, under a camera that looks at the ravel from the screen's centre.</summary>
+    protected class Level
+    {
+        public GameManager mManager;
+        public Ravel mRavel;
+        public Kitten mKitten;
+
+        public Level()
+        {
+            GameObject level = new GameObject("level");
+            GameObject floor = new GameObject("floor") { layer = LayerMask.NameToLayer("Floor") };
+            floor.transform.parent = level.transform;
+            BoxCollider floorBox = floor.AddComponent<BoxCollider>();
+            floorBox.center = new Vector3(0f, -0.5f, 0f);
+            floorBox.size = new Vector3(100f, 1f, 100f);
+
+            GameObject ravel = new GameObject("ravel");
+            ravel.transform.parent = level.transform;
+            ravel.transform.position = new Vector3(0f, 0.5f, 0f);
+            ravel.AddComponent<BoxCollider>();
+            ravel.AddComponent<Rigidbody>();
+            GameObject touch = new GameObject("touch") { layer = LayerMask.NameToLayer("RavelTouch") };
+            touch.transform.parent = ravel.transform;
+            touch.transform.localPosition = Vector3.zero;
+            touch.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
+            mRavel = ravel.AddComponent<Ravel>();
+            mRavel.mHintWaypointObject = new GameObject("waypoint");
+
+            GameObject kitten = new GameObject("kitten");
+            kitten.transform.parent = level.transform;
+            kitten.transform.position = new Vector3(0f, 0.5f, 4f);
+            kitten.AddComponent<BoxCollider>().isTrigger = true;
+            mKitten = kitten.AddComponent<Kitten>();
+
+            mManager = level.AddComponent<GameManager>();
+            mManager.mStartCamPos = new Vector3(0f, 20f, -16.78f);
+            mManager.mLevelDesc = "Wake the cat";
+        }
+    }
+
+    /// <summary>What the main_menu scene holds: the menu with its rotating camera, six rooms and their
+    /// doors, door 1 straight ahead of the camera once it looks at room 1.</summary>
+    private static MainMenuManager BuildMainMenu()
+    {
+        GameObject menu = new GameObject("MainMenu");
+        GameObject pivot = new GameObject("pivot");
+        pivot.transform.parent = menu.transform;
+        GameObject camera = new GameObject("menuCamera");
+        camera.transform.parent = pivot.transform;
+        camera.AddComponent<Camera>();
+
+        GameObject[] rooms = new GameObject[7];
+        GameObject[] doors = new GameObject[6];
+        for (int i = 0; i < 7; ++i)
+        {
+            rooms[i] = new GameObject("room" + i);
+            rooms[i].transform.parent = menu.transform;
+        }
+        for (int i = 0; i < 6; ++i)
+        {
+            float angle = (i + 1) * 60f * Mathf.Deg2Rad;
+            doors[i] = new GameObject("door" + (i + 1));
+            doors[i].transform.parent = rooms[i + 1].transform;
+            doors[i].transform.position = new Vector3(Mathf.Sin(angle), 0f, Mathf.Cos(angle)) * 10f;
+            doors[i].AddComponent<BoxCollider>().size = new Vector3(2f, 4f, 2f);
+            Animation anim = doors[i].AddComponent<Animation>();
+            foreach (string clip in new[] { "doors_open01", "doors_close01", "doors_glow" }) { anim.AddClip(new AnimationClip { length = 0.3f }, clip); }
+            EpisodeDoor door = doors[i].AddComponent<EpisodeDoor>();
+            door.mCurEpisode = i;
+            door.mClosed = new GameObject("closed");
+            door.mClosed.transform.parent = doors[i].transform;
+        }
+
+        MainMenuManager manager = menu.AddComponent<MainMenuManager>();
+        manager.mDoors = doors;
+        manager.mRoomObjects = rooms;
+        return manager;
+    }
+}
