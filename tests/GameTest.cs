@@ -226,7 +226,7 @@ public abstract class GameTest : IDisposable
         {
             float angle = (i + 1) * 60f * Mathf.Deg2Rad;
             doors[i] = new GameObject("door" + (i + 1));
-            doors[i].transform.parent = rooms[i + 1].transform;
+            doors[i].transform.parent = menu.transform;
             doors[i].transform.position = new Vector3(Mathf.Sin(angle), 0f, Mathf.Cos(angle)) * 10f;
             doors[i].AddComponent<BoxCollider>().size = new Vector3(2f, 4f, 2f);
             Animation anim = doors[i].AddComponent<Animation>();
