@@ -32,9 +32,7 @@ public class LevelTests : GameTest, IDisposable
         ProfileManager.Instance.SaveProfile();
     }
 
-    /// <summary>Play to the episode picker, its camera settled; gives which doors EpisodeScreen.Start left closed,
-    /// read at once: GameTest's main_menu puts each door under a room, and MainMenuManager.SetRoomView switches
-    /// whole rooms on and off (the closed marks with them) as the camera moves.</summary>
+    /// <summary>Play to the episode picker, its camera settled; gives which doors EpisodeScreen.Start left closed.</summary>
     private bool[] ToEpisodes()
     {
         ToMainMenu();
@@ -381,6 +379,21 @@ public class LevelTests : GameTest, IDisposable
         Assert.True(OptionsManager.Instance.mLevelsOpened);
         ToLevel("level5");
         Assert.Equal("level_1_5", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void J20_LevelsUnlockBoughtAtTheEpisodePickerOpensEveryDoor()
+    {
+        Done(0, 1, 1600);
+        ToEpisodes();
+        Click("unlock");
+        Assert.Equal("Unlock all levels for N/A?", Dialog());
+        Click("yes");
+        InAppPurchaseIOS.Instance.Success("com.zalrizo.wakethecat.unlock");
+        Run(0.5f);
+        Assert.True(OptionsManager.Instance.mLevelsOpened);
+        Assert.All(mMainMenu.mDoors, d => Assert.False(d.GetComponent<EpisodeDoor>().mClosed.activeSelf));
+        Assert.False(OnScreen("unlock"));
     }
 
     [Fact]
