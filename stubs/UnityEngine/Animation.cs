@@ -108,12 +108,6 @@ namespace UnityEngine
             foreach (AnimationState s in States.Values) { s.mPlaying = false; s.mQueued = false; s.time = 0f; }
         }
 
-        public void Stop(string _name)
-        {
-            AnimationState s = this[_name];
-            if (s != null) { s.mPlaying = false; s.mQueued = false; s.time = 0f; }
-        }
-
         private static void Start(AnimationState _state)
         {
             _state.time = 0f;
@@ -153,7 +147,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
         [NonSerialized] private bool mPlaying;
         [NonSerialized] public float time;
 

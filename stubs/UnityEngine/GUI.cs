@@ -39,13 +39,11 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D(int _width, int _height) { width = _width; height = _height; name = string.Empty; }
     }
 
     public class Font : Object
     {
         public Font() { name = string.Empty; }
-        public Font(string _name) { name = _name; }
     }
 
     public class TextAsset : Object
@@ -74,20 +72,7 @@ namespace UnityEngine
         public Font font;
         public int fontSize;
         public TextAnchor alignment;
-        public bool wordWrap;
         public GUIStyleState normal = new GUIStyleState();
-
-        public GUIStyle() { }
-
-        public GUIStyle(GUIStyle _other)
-        {
-            name = _other.name;
-            font = _other.font;
-            fontSize = _other.fontSize;
-            alignment = _other.alignment;
-            wordWrap = _other.wordWrap;
-            normal = new GUIStyleState { background = _other.normal.background, textColor = _other.normal.textColor };
-        }
 
         /// <summary>Plain metrics: each character is 0.6 of the font size wide, a line 1.2 of it high.</summary>
         public Vector2 CalcSize(GUIContent _content)

@@ -11,7 +11,6 @@ namespace UnityEngine
 
         public Vector2(float _x, float _y) { x = _x; y = _y; }
 
-        public static Vector2 zero { get { return new Vector2(0, 0); } }
         public float magnitude { get { return Mathf.Sqrt(x * x + y * y); } }
 
         public static Vector2 operator +(Vector2 _a, Vector2 _b) { return new Vector2(_a.x + _b.x, _a.y + _b.y); }
@@ -69,8 +68,6 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 _a, Vector3 _b) { return new Vector3(_a.x * _b.x, _a.y * _b.y, _a.z * _b.z); }
         public static float Distance(Vector3 _a, Vector3 _b) { return (_a - _b).magnitude; }
         public static Vector3 Lerp(Vector3 _a, Vector3 _b, float _t) { _t = Mathf.Clamp01(_t); return _a + (_b - _a) * _t; }
-        public static Vector3 Min(Vector3 _a, Vector3 _b) { return new Vector3(Math.Min(_a.x, _b.x), Math.Min(_a.y, _b.y), Math.Min(_a.z, _b.z)); }
-        public static Vector3 Max(Vector3 _a, Vector3 _b) { return new Vector3(Math.Max(_a.x, _b.x), Math.Max(_a.y, _b.y), Math.Max(_a.z, _b.z)); }
 
         public static Vector3 MoveTowards(Vector3 _current, Vector3 _target, float _maxDelta)
         {
@@ -248,7 +245,6 @@ namespace UnityEngine
         public static int Clamp(int _v, int _min, int _max) { return _v < _min ? _min : _v > _max ? _max : _v; }
         public static float Clamp01(float _v) { return Clamp(_v, 0f, 1f); }
         public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
-        public static bool Approximately(float _a, float _b) { return Math.Abs(_a - _b) < 1e-6f; }
 
         public static float MoveTowards(float _current, float _target, float _maxDelta)
         {
@@ -259,9 +255,6 @@ namespace UnityEngine
     public static class Random
     {
         private static System.Random mRandom = new System.Random();
-
-        public static int seed { set { mRandom = new System.Random(value); } }
-        public static float value { get { return (float)mRandom.NextDouble(); } }
 
         /// <summary>The int form excludes max.</summary>
         public static int Range(int _min, int _max) { return _max <= _min ? _min : mRandom.Next(_min, _max); }

@@ -289,8 +289,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool mAwoken;
         [NonSerialized] internal bool mStarted;
-
-        public static void print(object _message) { Debug.Log(_message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -314,8 +312,6 @@ namespace UnityEngine
         }
 
         public Transform root { get { return mParent == null ? this : mParent.root; } }
-        public int childCount { get { return mChildren.Count; } }
-        public Transform GetChild(int _index) { return mChildren[_index]; }
         public IEnumerator GetEnumerator() { return mChildren.ToList().GetEnumerator(); }
 
         public Transform Find(string _path)
@@ -369,11 +365,6 @@ namespace UnityEngine
             Vector3 s = lossyScale;
             Vector3 p = Quaternion.Inverse(rotation) * (_point - position);
             return new Vector3(p.x / s.x, p.y / s.y, p.z / s.z);
-        }
-
-        public void LookAt(Vector3 _target)
-        {
-            if (_target != position) { rotation = Quaternion.LookRotation(_target - position); }
         }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine
     public class PhysicMaterial : Object
     {
         public PhysicMaterial() { name = string.Empty; }
-        public PhysicMaterial(string _name) { name = _name; }
     }
 
     public struct Ray
@@ -42,11 +41,6 @@ namespace UnityEngine
         public Vector3 extents { get { return size * 0.5f; } }
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
-
-        public bool Contains(Vector3 _p)
-        {
-            return _p.x >= min.x && _p.x <= max.x && _p.y >= min.y && _p.y <= max.y && _p.z >= min.z && _p.z <= max.z;
-        }
 
         /// <summary>Slab test; the distance along the ray to the first point inside, or false.</summary>
         public bool IntersectRay(Ray _ray, out float _distance)
@@ -84,7 +78,6 @@ namespace UnityEngine
         public Plane(Vector3 _a, Vector3 _b, Vector3 _c) : this(Vector3.Cross(_b - _a, _c - _a), _a) { }
 
         public float GetDistanceToPoint(Vector3 _p) { return Vector3.Dot(normal, _p) + distance; }
-        public bool GetSide(Vector3 _p) { return GetDistanceToPoint(_p) > 0f; }
     }
 
     public static class GeometryUtility
@@ -155,22 +148,6 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                float d = 2f * radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-                return new Bounds(transform.TransformPoint(center), new Vector3(d, d, d));
-            }
-        }
-    }
-
     public static class Physics
     {
         public static RaycastHit[] RaycastAll(Ray _ray) { return RaycastAll(_ray, float.MaxValue); }
@@ -192,7 +169,6 @@ namespace UnityEngine
         public Vector3 angularVelocity;
         public float mass = 1f;
         public bool isKinematic;
-        public bool useGravity = true;
 
         public void AddForce(Vector3 _force) { AddForce(_force, ForceMode.Force); }
 
@@ -224,8 +200,6 @@ namespace UnityEngine
             }
             return index;
         }
-
-        public static string LayerToName(int _layer) { return _layer >= 0 && _layer < mNames.Count ? mNames[_layer] : string.Empty; }
     }
 
     public class Camera : Behaviour
@@ -264,12 +238,10 @@ namespace UnityEngine
     public class Material : Object
     {
         public Vector2 mainTextureScale = new Vector2(1, 1);
-        public Texture mainTexture;
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material material = new Material();
     }
 

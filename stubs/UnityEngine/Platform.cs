@@ -13,15 +13,12 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
-        public static int frameCount { get; private set; }
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
 
         internal static void Reset()
         {
-            time = deltaTime = realtimeSinceStartup = 0f;
-            frameCount = 0;
+            time = deltaTime = 0f;
             timeScale = 1f;
         }
 
@@ -29,8 +26,6 @@ namespace UnityEngine
         {
             deltaTime = _realDelta * timeScale;
             time += deltaTime;
-            realtimeSinceStartup += _realDelta;
-            ++frameCount;
         }
     }
 
@@ -53,7 +48,6 @@ namespace UnityEngine
     {
         public static Vector3 mousePosition { get; internal set; }
         public static Touch[] touches { get; internal set; } = new Touch[0];
-        public static int touchCount { get { return touches.Length; } }
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }

@@ -16,7 +16,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         bool authenticated { get; }
-        string userName { get; }
         void Authenticate(Action<bool> _callback);
     }
 }
@@ -36,7 +35,6 @@ namespace UnityEngine
         private class LocalUser : ILocalUser
         {
             public bool authenticated { get; set; }
-            public string userName { get { return "Player"; } }
 
             public void Authenticate(Action<bool> _callback)
             {
