@@ -7,12 +7,9 @@ public class Kitten : MonoBehaviour
 	public OnRavel mOnRavel;
 	public GameManager.VoidDelegate mOnRavelCatched;
 
-	public float mWakeDelay = 1f;
-
 	private AnimationManager mAnimationManager;
 	private bool mCatched;
 	private bool mWakePending;
-	private float mCatchTime;
 
 	public void Start()
 	{
@@ -27,7 +24,7 @@ public class Kitten : MonoBehaviour
 	public void Update()
 	{
 		if( mWakePending
-		   && Time.time - mCatchTime >= mWakeDelay )
+		   && ( mAnimationManager == null || !mAnimationManager.IsPlaying() ) )
 		{
 			mWakePending = false;
 			if( mOnRavel != null )
@@ -48,7 +45,6 @@ public class Kitten : MonoBehaviour
 		}
 		mCatched = true;
 		mWakePending = true;
-		mCatchTime = Time.time;
 		if( mOnRavelCatched != null )
 		{
 			mOnRavelCatched();

@@ -36,6 +36,10 @@ public class Ravel : MonoBehaviour
 		IsKicked = true;
 		rigidbody.isKinematic = false;
 		rigidbody.AddForce( _force, ForceMode.Impulse );
+		if( mThread != null )
+		{
+			mThread.SetActiveRecursively( true );
+		}
 		if( mRecordWaypoints )
 		{
 			// Only the path of the kick that gets caught is saved.
@@ -146,6 +150,11 @@ public class Ravel : MonoBehaviour
 		{
 			WaypointManager.SaveWaypoints( mWaypoints, Application.loadedLevelName );
 		}
+	}
+
+	public void OnCollisionEnter( Collision _collision )
+	{
+		SoundSystem.Instance.PlayCollideSound( _collision.collider );
 	}
 
 	private void AddWaypoint()

@@ -228,6 +228,12 @@ public class MenuTests : GameTest
         Kick();
         Assert.True(SoundSystem.Instance.IsPlaying("RavelKick"));
         Assert.Contains(Sources.Skip(1), s => s.isPlaying && s.clip.name == "RavelKick");
+        // The ravel hits a wall whose material has a collide sound: the engine's collision message.
+        SoundSystem.Instance.mCollideSounds.Add(new SoundSystem.CollideSound { mClip = new AudioClip("Knock", 0.5f), mMaterial = new PhysicMaterial { name = "Wood" } });
+        Collision hit = new Collision { collider = new GameObject("wall").AddComponent<BoxCollider>() };
+        hit.collider.material = new PhysicMaterial { name = "Wood (Instance)" };
+        mLevel.mRavel.SendMessage("OnCollisionEnter", hit);
+        Assert.Contains(Sources.Skip(1), s => s.isPlaying && s.clip.name == "Knock");
         Assert.Equal("cat_gameplay_f", music.clip.name);
         Run(0.6f);
         Assert.False(SoundSystem.Instance.IsPlaying("RavelKick"));
@@ -236,6 +242,7 @@ public class MenuTests : GameTest
         mLevel.mRavel.rigidbody.velocity = Vector3.zero;
         Frame(2);
         Kick();
+        mLevel.mRavel.SendMessage("OnCollisionEnter", hit);
         Assert.Equal(2, mLevel.mManager.UsedRavels);
         Assert.False(SoundSystem.Instance.IsPlaying("RavelKick"));
         Assert.DoesNotContain(Sources, s => s.isPlaying && s != music);

@@ -133,6 +133,12 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>What OnCollisionEnter is given; with no physics simulation, only a test sends it.</summary>
+    public class Collision
+    {
+        public Collider collider;
+    }
+
     public class BoxCollider : Collider
     {
         public Vector3 center;
