@@ -200,7 +200,7 @@ public abstract class GameTest : IDisposable
 
             mManager = level.AddComponent<GameManager>();
             mManager.mStartCamPos = new Vector3(0f, 20f, -16.78f);
-            mManager.mLevelDesc = "Wake the cat";
+            mManager.mLevelDesc = "Kick the ravel to the kitten";
         }
     }
 

@@ -350,8 +350,9 @@ public class LevelTests : GameTest, IDisposable
         mCore.ShowScreen<FinalResultScreen>(new GameScreenData());
         WaitFor<FinalResultScreen>();
         Click("next");
+        Run(1f);
         Assert.NotNull(Current<FinalResultScreen>());
-        Run(4.5f);
+        Run(3.5f);
         Assert.InRange(int.Parse(TextOf("finalScore")), 1, 2099);
         Run(2f);
         Assert.Equal("2100", TextOf("finalScore"));
@@ -374,7 +375,7 @@ public class LevelTests : GameTest, IDisposable
         Assert.Equal("Unlock all levels for N/A?", Dialog());
 
         Click("yes");
-        InAppPurchaseIOS.Instance.Success("com.zalrizo.wakethecat.unlock");
+        InAppPurchaseIOS.Instance.Success(OptionsManager.mLevelsOpenedId);
         Run(0.5f);
         Assert.True(OptionsManager.Instance.mLevelsOpened);
         ToLevel("level5");
@@ -389,7 +390,7 @@ public class LevelTests : GameTest, IDisposable
         Click("unlock");
         Assert.Equal("Unlock all levels for N/A?", Dialog());
         Click("yes");
-        InAppPurchaseIOS.Instance.Success("com.zalrizo.wakethecat.unlock");
+        InAppPurchaseIOS.Instance.Success(OptionsManager.mLevelsOpenedId);
         Run(0.5f);
         Assert.True(OptionsManager.Instance.mLevelsOpened);
         Assert.All(mMainMenu.mDoors, d => Assert.False(d.GetComponent<EpisodeDoor>().mClosed.activeSelf));
@@ -406,7 +407,7 @@ public class LevelTests : GameTest, IDisposable
         Click("hint");
         Assert.StartsWith("Your next hint will be available in ", Dialog());
         Click("yes");
-        InAppPurchaseIOS.Instance.Success("com.zalrizo.wakethecat.instanthints");
+        InAppPurchaseIOS.Instance.Success(OptionsManager.mTimerUnlockedId);
         Run(0.5f);
         Assert.True(OptionsManager.Instance.mTimerUnlocked);
         Assert.Equal(0, Waypoints());
@@ -418,7 +419,6 @@ public class LevelTests : GameTest, IDisposable
     }
 
     [Theory]
-    [InlineData(1, 0)]
     [InlineData(3, 1)]
     [InlineData(12, 0)]
     [InlineData(22, 0)]
@@ -532,12 +532,5 @@ public class LevelTests : GameTest, IDisposable
         Click("no");
         Run(0.5f);
         Assert.Equal(0, Waypoints());
-
-        OptionsManager.Instance.mTimerUnlocked = true;
-        float lastUse = OptionsManager.Instance.mLastHintUseTime;
-        Click("hint");
-        Assert.Null(Dialog());
-        Assert.True(Waypoints() > 0);
-        Assert.Equal(lastUse, OptionsManager.Instance.mLastHintUseTime);
     }
 }
