@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum AnimationBlendMode { Blend, Additive }
     public enum QueueMode { CompleteOthers, PlayNow }
     public enum PlayMode { StopSameLayer, StopAll }
@@ -91,8 +91,6 @@ namespace UnityEngine
             return true;
         }
 
-        public void CrossFade(string _name) { Play(_name); }
-
         public void CrossFade(string _name, float _fadeLength) { Play(_name); }
 
         public void PlayQueued(string _name, QueueMode _mode)
@@ -135,8 +133,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length;
-
-        public AudioClip() { name = string.Empty; }
 
         public AudioClip(string _name, float _length) { name = _name; length = _length; }
     }

@@ -272,7 +272,6 @@ namespace UnityEngine
             foreach (GameObject go in mObjects.Where(g => g.transform.parent == null && !g.mKeepOnLoad).ToArray()) { DestroyTree(go); }
             Application.loadedLevelName = level;
             mLoadOperation.progress = 1f;
-            mLoadOperation.isDone = true;
             SceneLoaded?.Invoke(level);
             Each("OnLevelWasLoaded", 0);
         }

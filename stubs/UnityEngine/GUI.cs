@@ -11,12 +11,9 @@ namespace UnityEngine
         MouseDown = 0, mouseDown = 0,
         MouseUp = 1, mouseUp = 1,
         MouseDrag = 3, mouseDrag = 3,
-        Repaint = 7, repaint = 7,
-        Layout = 8, layout = 8,
-        Used = 12, used = 12,
+        Repaint = 7,
+        Layout = 8,
     }
-
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public class Event
     {
@@ -27,14 +24,10 @@ namespace UnityEngine
         public Event(EventType _type) { type = _type; }
 
         public static Event current { get; internal set; }
-
-        public void Use() { type = EventType.Used; }
     }
 
     public class Texture : Object
     {
-        public int width;
-        public int height;
     }
 
     public class Texture2D : Texture
@@ -43,7 +36,6 @@ namespace UnityEngine
 
     public class Font : Object
     {
-        public Font() { name = string.Empty; }
     }
 
     public class TextAsset : Object
@@ -61,7 +53,6 @@ namespace UnityEngine
     [Serializable]
     public class GUIStyleState
     {
-        public Texture2D background;
         public Color textColor = Color.black;
     }
 
@@ -71,7 +62,6 @@ namespace UnityEngine
         public string name = string.Empty;
         public Font font;
         public int fontSize;
-        public TextAnchor alignment;
         public GUIStyleState normal = new GUIStyleState();
 
         /// <summary>Plain metrics: each character is 0.6 of the font size wide, a line 1.2 of it high.</summary>
@@ -102,8 +92,6 @@ namespace UnityEngine
         {
             Record("texture", _rect, _texture == null ? string.Empty : _texture.name);
         }
-
-        public static void Label(Rect _rect, string _text) { Label(_rect, _text, null); }
 
         public static void Label(Rect _rect, string _text, GUIStyle _style) { Record("label", _rect, _text); }
 

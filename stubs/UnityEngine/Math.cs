@@ -11,19 +11,9 @@ namespace UnityEngine
 
         public Vector2(float _x, float _y) { x = _x; y = _y; }
 
-        public float magnitude { get { return Mathf.Sqrt(x * x + y * y); } }
-
-        public static Vector2 operator +(Vector2 _a, Vector2 _b) { return new Vector2(_a.x + _b.x, _a.y + _b.y); }
         public static Vector2 operator -(Vector2 _a, Vector2 _b) { return new Vector2(_a.x - _b.x, _a.y - _b.y); }
-        public static Vector2 operator *(Vector2 _a, float _d) { return new Vector2(_a.x * _d, _a.y * _d); }
-        public static bool operator ==(Vector2 _a, Vector2 _b) { return (_a - _b).magnitude < 1e-5f; }
-        public static bool operator !=(Vector2 _a, Vector2 _b) { return !(_a == _b); }
         public static implicit operator Vector3(Vector2 _v) { return new Vector3(_v.x, _v.y, 0); }
         public static implicit operator Vector2(Vector3 _v) { return new Vector2(_v.x, _v.y); }
-
-        public override bool Equals(object _o) { return _o is Vector2 v && v == this; }
-        public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode(); }
-        public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
     }
 
     [Serializable]
@@ -32,7 +22,6 @@ namespace UnityEngine
         public float x, y, z;
 
         public Vector3(float _x, float _y, float _z) { x = _x; y = _y; z = _z; }
-        public Vector3(float _x, float _y) { x = _x; y = _y; z = 0; }
 
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
@@ -58,7 +47,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 _a, Vector3 _b) { return new Vector3(_a.x - _b.x, _a.y - _b.y, _a.z - _b.z); }
         public static Vector3 operator -(Vector3 _a) { return new Vector3(-_a.x, -_a.y, -_a.z); }
         public static Vector3 operator *(Vector3 _a, float _d) { return new Vector3(_a.x * _d, _a.y * _d, _a.z * _d); }
-        public static Vector3 operator *(float _d, Vector3 _a) { return _a * _d; }
         public static Vector3 operator /(Vector3 _a, float _d) { return new Vector3(_a.x / _d, _a.y / _d, _a.z / _d); }
         public static bool operator ==(Vector3 _a, Vector3 _b) { return (_a - _b).sqrMagnitude < 1e-10f; }
         public static bool operator !=(Vector3 _a, Vector3 _b) { return !(_a == _b); }
@@ -68,13 +56,6 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 _a, Vector3 _b) { return new Vector3(_a.x * _b.x, _a.y * _b.y, _a.z * _b.z); }
         public static float Distance(Vector3 _a, Vector3 _b) { return (_a - _b).magnitude; }
         public static Vector3 Lerp(Vector3 _a, Vector3 _b, float _t) { _t = Mathf.Clamp01(_t); return _a + (_b - _a) * _t; }
-
-        public static Vector3 MoveTowards(Vector3 _current, Vector3 _target, float _maxDelta)
-        {
-            Vector3 d = _target - _current;
-            float m = d.magnitude;
-            return m <= _maxDelta || m < 1e-5f ? _target : _current + d / m * _maxDelta;
-        }
 
         /// <summary>The critically damped spring the engine uses, over Time.deltaTime.</summary>
         public static Vector3 SmoothDamp(Vector3 _current, Vector3 _target, ref Vector3 _velocity, float _smoothTime)
@@ -95,10 +76,6 @@ namespace UnityEngine
             }
             return result;
         }
-
-        public override bool Equals(object _o) { return _o is Vector3 v && v == this; }
-        public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() ^ z.GetHashCode(); }
-        public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
     }
 
     [Serializable]
@@ -124,9 +101,6 @@ namespace UnityEngine
             Vector3 t = Vector3.Cross(u, _v) * 2f;
             return _v + t * _q.w + Vector3.Cross(u, t);
         }
-
-        public static bool operator ==(Quaternion _a, Quaternion _b) { return Math.Abs(_a.x * _b.x + _a.y * _b.y + _a.z * _b.z + _a.w * _b.w) > 0.999999f; }
-        public static bool operator !=(Quaternion _a, Quaternion _b) { return !(_a == _b); }
 
         public static Quaternion Inverse(Quaternion _q) { return new Quaternion(-_q.x, -_q.y, -_q.z, _q.w); }
 
@@ -177,9 +151,6 @@ namespace UnityEngine
             float pitch = -Mathf.Asin(Mathf.Clamp(f.y, -1f, 1f)) * Mathf.Rad2Deg;
             return Euler(pitch, yaw, 0f);
         }
-
-        public override bool Equals(object _o) { return _o is Quaternion q && q == this; }
-        public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() ^ z.GetHashCode() ^ w.GetHashCode(); }
     }
 
     [Serializable]
@@ -196,9 +167,6 @@ namespace UnityEngine
         public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
 
         public bool Contains(Vector2 _point) { return _point.x >= xMin && _point.x < xMax && _point.y >= yMin && _point.y < yMax; }
-        public bool Contains(Vector3 _point) { return Contains((Vector2)_point); }
-
-        public override string ToString() { return string.Format("(x:{0:F0}, y:{1:F0}, width:{2:F0}, height:{3:F0})", x, y, width, height); }
     }
 
     [Serializable]
@@ -207,16 +175,12 @@ namespace UnityEngine
         public float r, g, b, a;
 
         public Color(float _r, float _g, float _b, float _a) { r = _r; g = _g; b = _b; a = _a; }
-        public Color(float _r, float _g, float _b) : this(_r, _g, _b, 1f) { }
 
         public static Color white { get { return new Color(1, 1, 1, 1); } }
         public static Color black { get { return new Color(0, 0, 0, 1); } }
         public static Color red { get { return new Color(1, 0, 0, 1); } }
         public static Color green { get { return new Color(0, 1, 0, 1); } }
         public static Color yellow { get { return new Color(1, 0.92f, 0.016f, 1); } }
-        public static Color clear { get { return new Color(0, 0, 0, 0); } }
-
-        public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
     }
 
     public static class Mathf
@@ -237,12 +201,9 @@ namespace UnityEngine
         public static float Floor(float _f) { return (float)Math.Floor(_f); }
         public static int FloorToInt(float _f) { return (int)Math.Floor(_f); }
         public static int RoundToInt(float _f) { return (int)Math.Round(_f, MidpointRounding.ToEven); }
-        public static float Min(float _a, float _b) { return _a < _b ? _a : _b; }
         public static float Max(float _a, float _b) { return _a > _b ? _a : _b; }
-        public static int Min(int _a, int _b) { return _a < _b ? _a : _b; }
         public static int Max(int _a, int _b) { return _a > _b ? _a : _b; }
         public static float Clamp(float _v, float _min, float _max) { return _v < _min ? _min : _v > _max ? _max : _v; }
-        public static int Clamp(int _v, int _min, int _max) { return _v < _min ? _min : _v > _max ? _max : _v; }
         public static float Clamp01(float _v) { return Clamp(_v, 0f, 1f); }
         public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
 

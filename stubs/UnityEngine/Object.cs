@@ -33,13 +33,9 @@ namespace UnityEngine
 
         public static bool operator !=(Object _a, Object _b) { return !(_a == _b); }
 
-        public static implicit operator bool(Object _o) { return !IsNull(_o); }
-
         public override bool Equals(object _o) { return _o is Object o ? this == o : (_o == null && mDestroyed); }
 
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
-
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         private static bool IsNull(Object _o) { return ReferenceEquals(_o, null) || _o.mDestroyed; }
 
@@ -96,8 +92,6 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string _name)
         {
             name = _name;
@@ -135,9 +129,6 @@ namespace UnityEngine
         public Animation animation { get { return GetComponent<Animation>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -162,25 +153,21 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() where T : class { return GetComponentsInChildren<T>().FirstOrDefault(); }
 
-        public T[] GetComponentsInChildren<T>() where T : class { return GetComponentsInChildren<T>(false); }
-
-        public T[] GetComponentsInChildren<T>(bool _includeInactive) where T : class
+        public T[] GetComponentsInChildren<T>() where T : class
         {
             List<T> found = new List<T>();
-            Collect(this, _includeInactive, found);
+            Collect(this, found);
             return found.ToArray();
         }
 
-        private static void Collect<T>(GameObject _go, bool _includeInactive, List<T> _found) where T : class
+        private static void Collect<T>(GameObject _go, List<T> _found) where T : class
         {
-            if (!_includeInactive && !_go.activeInHierarchy) { return; }
+            if (!_go.activeInHierarchy) { return; }
             _found.AddRange(_go.GetComponents<T>());
-            foreach (Transform child in _go.transform.mChildren) { Collect(child.gameObject, _includeInactive, _found); }
+            foreach (Transform child in _go.transform.mChildren) { Collect(child.gameObject, _found); }
         }
 
-        public void SendMessage(string _method) { SendMessage(_method, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string _method, object _value) { SendMessage(_method, _value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string _method, SendMessageOptions _options) { SendMessage(_method, null, _options); }
 
         public void SendMessage(string _method, object _value, SendMessageOptions _options)
         {
@@ -195,10 +182,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + _method + " has no receiver on " + name);
             }
         }
-
-        public void BroadcastMessage(string _method) { BroadcastMessage(_method, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string _method, object _value) { BroadcastMessage(_method, _value, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string _method, SendMessageOptions _options) { BroadcastMessage(_method, null, _options); }
 
         public void BroadcastMessage(string _method, object _value, SendMessageOptions _options)
         {
@@ -253,25 +236,16 @@ namespace UnityEngine
         public Animation animation { get { return mGameObject.animation; } }
         public Collider collider { get { return mGameObject.collider; } }
         public Rigidbody rigidbody { get { return mGameObject.rigidbody; } }
-        public AudioSource audio { get { return mGameObject.audio; } }
-        public Renderer renderer { get { return mGameObject.renderer; } }
-        public Camera camera { get { return mGameObject.camera; } }
 
         public T GetComponent<T>() where T : class { return mGameObject.GetComponent<T>(); }
         public Component GetComponent(Type _type) { return mGameObject.GetComponent(_type); }
         public T[] GetComponents<T>() where T : class { return mGameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() where T : class { return mGameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : class { return mGameObject.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool _includeInactive) where T : class { return mGameObject.GetComponentsInChildren<T>(_includeInactive); }
 
-        public void SendMessage(string _method) { mGameObject.SendMessage(_method); }
         public void SendMessage(string _method, object _value) { mGameObject.SendMessage(_method, _value); }
-        public void SendMessage(string _method, object _value, SendMessageOptions _options) { mGameObject.SendMessage(_method, _value, _options); }
-        public void SendMessage(string _method, SendMessageOptions _options) { mGameObject.SendMessage(_method, _options); }
-        public void BroadcastMessage(string _method) { mGameObject.BroadcastMessage(_method); }
-        public void BroadcastMessage(string _method, object _value) { mGameObject.BroadcastMessage(_method, _value); }
         public void BroadcastMessage(string _method, object _value, SendMessageOptions _options) { mGameObject.BroadcastMessage(_method, _value, _options); }
-        public void BroadcastMessage(string _method, SendMessageOptions _options) { mGameObject.BroadcastMessage(_method, _options); }
+        public void BroadcastMessage(string _method, SendMessageOptions _options) { mGameObject.BroadcastMessage(_method, null, _options); }
     }
 
     public class Behaviour : Component

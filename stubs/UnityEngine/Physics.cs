@@ -10,7 +10,6 @@ namespace UnityEngine
 
     public class PhysicMaterial : Object
     {
-        public PhysicMaterial() { name = string.Empty; }
     }
 
     public struct Ray
@@ -28,7 +27,6 @@ namespace UnityEngine
         public Vector3 point;
         public float distance;
         public Collider collider;
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public struct Bounds
@@ -176,18 +174,10 @@ namespace UnityEngine
         public float mass = 1f;
         public bool isKinematic;
 
-        public void AddForce(Vector3 _force) { AddForce(_force, ForceMode.Force); }
-
-        /// <summary>Only the change of velocity; nothing moves the body.</summary>
+        /// <summary>Only the change of velocity that an impulse makes; nothing moves the body.</summary>
         public void AddForce(Vector3 _force, ForceMode _mode)
         {
-            switch (_mode)
-            {
-                case ForceMode.Impulse: velocity += _force / mass; break;
-                case ForceMode.VelocityChange: velocity += _force; break;
-                case ForceMode.Force: velocity += _force * (Time.fixedDeltaTime / mass); break;
-                default: velocity += _force * Time.fixedDeltaTime; break;
-            }
+            if (_mode == ForceMode.Impulse) { velocity += _force / mass; }
         }
     }
 

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float timeScale = 1f;
-        public static float fixedDeltaTime = 0.02f;
 
         internal static void Reset()
         {
@@ -35,7 +34,7 @@ namespace UnityEngine
         public static int height { get; internal set; } = 768;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public struct Touch
     {
@@ -50,12 +49,11 @@ namespace UnityEngine
         public static Touch[] touches { get; internal set; } = new Touch[0];
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public class AsyncOperation
     {
         public float progress { get; internal set; }
-        public bool isDone { get; internal set; }
     }
 
     public static class Application
@@ -133,7 +131,6 @@ namespace UnityEngine
 
         public static int GetInt(string _key) { return GetInt(_key, 0); }
         public static int GetInt(string _key, int _default) { return Values.TryGetValue(_key, out object v) && v is int i ? i : _default; }
-        public static float GetFloat(string _key) { return GetFloat(_key, 0f); }
         public static float GetFloat(string _key, float _default) { return Values.TryGetValue(_key, out object v) && v is float f ? f : _default; }
         public static string GetString(string _key) { return GetString(_key, string.Empty); }
         public static string GetString(string _key, string _default) { return Values.TryGetValue(_key, out object v) && v is string s ? s : _default; }
@@ -169,11 +166,7 @@ namespace UnityEngine
         }
     }
 
-    public enum iPhoneGeneration
-    {
-        Unknown, iPhone, iPhone3G, iPhone3GS, iPodTouch1Gen, iPodTouch2Gen, iPodTouch3Gen, iPad1Gen, iPhone4, iPodTouch4Gen,
-        iPad2Gen, iPhone4S, iPad3Gen, iPhone5, iPodTouch5Gen, iPadMini1Gen, iPad4Gen,
-    }
+    public enum iPhoneGeneration { iPad1Gen, iPad2Gen, iPhone4S, iPad3Gen }
 
     public static class iPhone
     {

@@ -41,7 +41,7 @@ namespace UnityEngine
             foreach (string key in mLoaded.Where(p => ReferenceEquals(p.Value, _asset)).Select(p => p.Key).ToArray()) { mLoaded.Remove(key); }
         }
 
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { progress = 1f, isDone = true }; }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { progress = 1f }; }
 
         private static Object LoadTree(string _file)
         {

@@ -10,7 +10,6 @@ namespace UnityEngine.SocialPlatforms
     public interface IAchievement
     {
         string id { get; }
-        double percentCompleted { get; }
     }
 
     public interface ILocalUser
@@ -47,7 +46,6 @@ namespace UnityEngine
         private class Achievement : IAchievement
         {
             public string id { get; set; }
-            public double percentCompleted { get; set; }
         }
 
         private static LocalUser mLocalUser = new LocalUser();
@@ -81,7 +79,7 @@ namespace UnityEngine
 
         public static void LoadAchievements(Action<IAchievement[]> _callback)
         {
-            _callback(mAchievements.Select(p => (IAchievement)new Achievement { id = p.Key, percentCompleted = p.Value }).ToArray());
+            _callback(mAchievements.Select(p => (IAchievement)new Achievement { id = p.Key }).ToArray());
         }
 
         public static void ShowLeaderboardUI() { Console.WriteLine("Game Center: leaderboards shown"); }
