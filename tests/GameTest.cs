@@ -66,6 +66,39 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    /// <summary>Runs _build once GameTest has set up a scene whose name starts with _scene.</summary>
+    protected void OnLoad(string _scene, Action _build)
+    {
+        Action<string> inner = Engine.SceneLoaded;
+        Engine.SceneLoaded = s => { inner(s); if (s.StartsWith(_scene)) { _build(); } };
+    }
+
+    /// <summary>An Animation with clips given as "name" (1 s), "name:length" or "name:length:Loop".</summary>
+    protected static Animation Anim(GameObject _go, params string[] _clips)
+    {
+        Animation anim = _go.AddComponent<Animation>();
+        foreach (string[] c in _clips.Select(c => c.Split(':')))
+        {
+            anim.AddClip(new AnimationClip { length = c.Length > 1 ? float.Parse(c[1], System.Globalization.CultureInfo.InvariantCulture) : 1f,
+                                             wrapMode = c.Length > 2 ? WrapMode.Loop : WrapMode.Default }, c[0]);
+        }
+        return anim;
+    }
+
+    protected static AnimationManager Cat(GameObject _go, AchievementManager.CatPosition _place, Collider _touch, params AnimationManager.AnimationData[] _data)
+    {
+        AnimationManager cat = _go.AddComponent<AnimationManager>();
+        cat.mCatLocation = _place;
+        cat.mTouchCollider = _touch;
+        cat.mAnimationDatas = _data.ToList();
+        return cat;
+    }
+
+    protected static AnimationManager.AnimationData Clip(string _id, AnimationManager.State _state)
+    {
+        return new AnimationManager.AnimationData { mId = _id, mState = _state, mWeight = 1f };
+    }
+
     protected T Current<T>() where T : BaseGameScreen
     {
         return mCoreObject.GetComponents<BaseGameScreen>().OfType<T>().FirstOrDefault();

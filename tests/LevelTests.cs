@@ -83,6 +83,16 @@ public class LevelTests : GameTest, IDisposable
         return OnScreen("yes") ? TextOf("label") : null;
     }
 
+    /// <summary>Takes the unlock offer on screen; the store answers it paid.</summary>
+    private void BuyTheUnlock()
+    {
+        Assert.Equal("Unlock all levels for N/A?", Dialog());
+        Click("yes");
+        InAppPurchaseIOS.Instance.Success(OptionsManager.mLevelsOpenedId);
+        Run(0.5f);
+        Assert.True(OptionsManager.Instance.mLevelsOpened);
+    }
+
     private static int Waypoints()
     {
         return Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Count(t => t.gameObject.name == "waypoint(Clone)");
@@ -372,12 +382,7 @@ public class LevelTests : GameTest, IDisposable
         Assert.False(OptionsManager.Instance.mLevelsOpened);
         Assert.DoesNotContain(Drawn(), d => d.text == "Connecting to the App Store...");
         Click("level5");
-        Assert.Equal("Unlock all levels for N/A?", Dialog());
-
-        Click("yes");
-        InAppPurchaseIOS.Instance.Success(OptionsManager.mLevelsOpenedId);
-        Run(0.5f);
-        Assert.True(OptionsManager.Instance.mLevelsOpened);
+        BuyTheUnlock();
         ToLevel("level5");
         Assert.Equal("level_1_5", Application.loadedLevelName);
     }
@@ -388,11 +393,7 @@ public class LevelTests : GameTest, IDisposable
         Done(0, 1, 1600);
         ToEpisodes();
         Click("unlock");
-        Assert.Equal("Unlock all levels for N/A?", Dialog());
-        Click("yes");
-        InAppPurchaseIOS.Instance.Success(OptionsManager.mLevelsOpenedId);
-        Run(0.5f);
-        Assert.True(OptionsManager.Instance.mLevelsOpened);
+        BuyTheUnlock();
         Assert.All(mMainMenu.mDoors, d => Assert.False(d.GetComponent<EpisodeDoor>().mClosed.activeSelf));
         Assert.False(OnScreen("unlock"));
     }

@@ -25,19 +25,13 @@ public class PlayTests : GameTest
     {
         // The level's kitten has a wake clip, and the ravel a thread.
         Animation kitten = null;
-        Engine.SceneLoaded += _scene =>
+        OnLoad("level_", () =>
         {
-            if (!_scene.StartsWith("level_")) { return; }
-            kitten = mLevel.mKitten.gameObject.AddComponent<Animation>();
-            kitten.AddClip(new AnimationClip { length = 1f }, "sleep");
-            kitten.AddClip(new AnimationClip { length = 2f }, "wake");
-            mLevel.mKitten.gameObject.AddComponent<AnimationManager>().mAnimationDatas.AddRange(new[]
-            {
-                new AnimationManager.AnimationData { mId = "sleep", mState = AnimationManager.State.IDLE, mWeight = 1f },
-                new AnimationManager.AnimationData { mId = "wake", mState = AnimationManager.State.ON_TRIGGER_ENTER, mWeight = 1f },
-            });
+            kitten = Anim(mLevel.mKitten.gameObject, "sleep", "wake:2");
+            Cat(mLevel.mKitten.gameObject, AchievementManager.CatPosition.GAME, null,
+                Clip("sleep", AnimationManager.State.IDLE), Clip("wake", AnimationManager.State.ON_TRIGGER_ENTER));
             mLevel.mRavel.mThread = new GameObject("thread");
-        };
+        });
         ToLevels();
         ToLevel();
         Kick();
