@@ -311,9 +311,9 @@ public class AnimationManager : MonoBehaviour
             }
 
             AnimationState curAnimState = mAnimation[curAnimData.mId];
-            // Blend clips go additive on layer 0, under the base clips on layer 1, so they add
-            // motion on top of them.
-            curAnimState.layer = curAnimData.mState == State.FOR_BLEND ? 0 : 1; // algo for Blend animation mixing
+            // Blend clips go additive on layer 1, over the base clips on layer 0, so the base clips
+            // can't take all the weight and they add motion on top of them.
+            curAnimState.layer = curAnimData.mState == State.FOR_BLEND ? 1 : 0; // algo for Blend animation mixing
             curAnimState.blendMode = curAnimData.mState == State.FOR_BLEND ? AnimationBlendMode.Additive : curAnimState.blendMode;
 
             if(curAnimData.mState == State.ON_TRIGGER_ENTER || curAnimData.mState == State.ON_TRIGGER_EXIT)

@@ -237,7 +237,7 @@ public class GameManager : MonoBehaviour
 			if( _touch.phase == TouchPhase.Ended
 			   && _touch.fingerId == mFingerId )
 			{
-				TouchUp();
+				TouchUp( _touch.position );
 			}
 
 			if( _touch.phase == TouchPhase.Moved
@@ -290,11 +290,11 @@ public class GameManager : MonoBehaviour
 		return false;
 	}
 
-	private void TouchUp()
+	private void TouchUp( Vector3 _position )
 	{
 		if( mRavelPressed )
 		{
-			KickRavel();
+			KickRavel( _position );
 		}
 		else if( mMover != null )
 		{
@@ -327,13 +327,13 @@ public class GameManager : MonoBehaviour
 		{
 			return;
 		}
+		if( mTimeWatch && mPaused )
+		{
+			mStartWatchTime += Time.deltaTime;
+		}
 		if( mTimeWatch
 		   && Time.time - mStartWatchTime >= TIME_NONSTOPABLE_TO_ACHIEVEMENT )
 		{
-			if( mPaused )
-			{
-				mStartWatchTime += Time.deltaTime;
-			}
 			mTimeWatch = false;
 			AchievementManager.Instance.AchievementDone( "com.zalrizo.wakethecat.perpetual" );
 		}
@@ -497,14 +497,14 @@ public class GameManager : MonoBehaviour
 		}
 	}
 
-	private void KickRavel()
+	private void KickRavel( Vector3 _position )
 	{
 		if( mCurKickDelta < mMinKickDelta )
 		{
 			return;
 		}
 
-		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+		Ray ray = Camera.main.ScreenPointToRay( _position );
 		RaycastHit[] hits = Physics.RaycastAll( ray, 1024 );
 		foreach( RaycastHit hit in hits )
 		{

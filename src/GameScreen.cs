@@ -148,8 +148,8 @@ public class GameScreen : BaseGameScreen {
     }
 
     private void OnOperationComplete() {
-        // Assigned, not added: only the latest store wait is taken off the level time.
-        mLockTime = (DateTime.Now - mStartLockTime);
+        // Every store wait of the level is taken off the level time.
+        mLockTime += (DateTime.Now - mStartLockTime);
         mLockGUI = false;
 
         mGameManager.Resume();

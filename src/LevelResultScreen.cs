@@ -147,6 +147,11 @@ public class LevelResultScreen : BaseGameScreen {
             mFinalScore +=   _s;
             mCurScore      -=   _s        ;
 
+            // The last step lands on the whole score, so float drift can't leave it under a star.
+            if (   mCurScore  <=  0.0f  ) {
+                mFinalScore = Data.TryGetData<int>(  "score"  );
+            }
+
             mScore.mText = Mathf.RoundToInt(mFinalScore).ToString();
             mScore.Resize();
 

@@ -142,7 +142,7 @@ public class LevelsScreen : BaseGameScreen
             {
                 button.SetTextures(levelNormal, levelDown, null);
             }
-            else if ((level == null && nextLevelInd >= mEpisodeData.Levels.IndexOf(curLevel)) || OptionsManager.Instance.mLevelsOpened)
+            else if (curLevel != null && ((level == null && nextLevelInd >= mEpisodeData.Levels.IndexOf(curLevel)) || OptionsManager.Instance.mLevelsOpened))
             {
                 button.SetTextures(levelNormal, levelDown, null);
             }

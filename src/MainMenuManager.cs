@@ -153,12 +153,9 @@ public class MainMenuManager : MonoBehaviour
 			{
 				if( mCurAnimState == AnimState.END )
 					mAnimation.Stop();
-
-				return;
 			}
-
 			// BEGIN starts hard; STAY and END blend from whatever is playing.
-			if( _animState == AnimState.BEGIN )
+			else if( _animState == AnimState.BEGIN )
 				mAnimation.Play( animName );
 			else
 				mAnimation.CrossFade( animName, mFrossFadeLenght );
@@ -588,6 +585,9 @@ public class MainMenuManager : MonoBehaviour
 
 	private void StartCurRoomAnims( bool _immediate )
 	{
+		if( mCurRoomAnims == null )
+			return;
+
 		foreach( RoomAnimSet animSet in mCurRoomAnims.mAnimSets )
 			animSet.Start( _immediate );
 	}

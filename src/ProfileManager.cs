@@ -160,7 +160,7 @@ public class ProfileManager
 	
 	public void SaveProfile()
 	{
-		string id = mDefaultName;
+		string id = mCurProfile.mId;
 		PlayerPrefs.SetInt(id + "_episode", mCurProfile.mLastEpisode);
 		
 		ResultBuilder builder = new ResultBuilder();

@@ -20,6 +20,11 @@ public class ShadowProjection : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
+		// Destroy waits for the end of the frame, and a target can go later.
+		if(m_Target == null)
+		{
+			return;
+		}
 		transform.position = m_Target.position;
 	}
 }

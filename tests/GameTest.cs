@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,29 @@ public abstract class GameTest : IDisposable
     protected Core mCore;
     protected Level mLevel;
     protected MainMenuManager mMainMenu;
+
+    [DllImport("libc", EntryPoint = "dup")] private static extern int Dup(int _fd);
+    [DllImport("libc", EntryPoint = "dup2")] private static extern int Dup2(int _from, int _to);
+    [DllImport("libc", EntryPoint = "close")] private static extern int Close(int _fd);
+
+    /// <summary>What the game (Console) and the natives (printf to fd 1) print while _act runs.</summary>
+    protected static string Printed(Action _act)
+    {
+        string file = Path.GetTempFileName();
+        TextWriter console = Console.Out;
+        StringWriter managed = new StringWriter();
+        int saved = Dup(1);
+        using (FileStream native = new FileStream(file, FileMode.Open, FileAccess.Write))
+        {
+            Dup2((int)native.SafeFileHandle.DangerousGetHandle(), 1);
+            Console.SetOut(managed);
+            try { _act(); }
+            finally { Dup2(saved, 1); Close(saved); Console.SetOut(console); }
+        }
+        string text = managed + File.ReadAllText(file);
+        File.Delete(file);
+        return text;
+    }
 
     protected GameTest()
     {
@@ -237,8 +261,8 @@ public abstract class GameTest : IDisposable
         }
     }
 
-    /// <summary>What the main_menu scene holds: the menu with its rotating camera, six rooms and their
-    /// doors, door 1 straight ahead of the camera once it looks at room 1.</summary>
+    /// <summary>What the main_menu scene holds: the menu with its rotating camera, its kitten, six rooms and
+    /// their doors, door 1 straight ahead of the camera once it looks at room 1.</summary>
     private static MainMenuManager BuildMainMenu()
     {
         GameObject menu = new GameObject("MainMenu");
@@ -270,9 +294,18 @@ public abstract class GameTest : IDisposable
             door.mClosed.transform.parent = doors[i].transform;
         }
 
+        GameObject kitten = new GameObject("menuKitten");
+        kitten.transform.parent = menu.transform;
+        kitten.transform.position = new Vector3(-3f, 0f, 8f);
+        kitten.AddComponent<BoxCollider>();
+
+        // Inactive until its fields are set, so that Awake sees them as it does in a loaded scene.
+        menu.active = false;
         MainMenuManager manager = menu.AddComponent<MainMenuManager>();
         manager.mDoors = doors;
         manager.mRoomObjects = rooms;
+        manager.mKittenMainMenu = kitten.AddComponent<KittenMainMenu>();
+        menu.active = true;
         return manager;
     }
 }

@@ -153,7 +153,10 @@ public class LevelTests : GameTest, IDisposable
         Profile.AddLevelDone(0, 0, 1, 1600, 60);
         Profile.AddLevelDone(0, 1, 5, 500, 60);
         ProfileManager.Instance.SaveProfile();
+        // A button slot past the episode's levels is hidden.
+        ((GameObject)Resources.Load("Prefabs/GUI/Screens/LevelsScreen")).transform.Find("levels/level10").name = "level11";
         ToLevels();
+        Assert.False(OnScreen("level11"));
         Assert.Equal("4", TextOf("Stars"));
         Assert.Equal(2, Drawn("star1").Length);
         Assert.Single(Drawn("star2"));

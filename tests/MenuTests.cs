@@ -1,36 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using UnityEngine;
 using Xunit;
 
 public class MenuTests : GameTest
 {
     private static readonly string[] mToggles = { "SoundCheckBox", "MusicCheckBox", "NotificationCheckBox" };
-
-    [DllImport("libc", EntryPoint = "dup")] private static extern int Dup(int _fd);
-    [DllImport("libc", EntryPoint = "dup2")] private static extern int Dup2(int _from, int _to);
-    [DllImport("libc", EntryPoint = "close")] private static extern int Close(int _fd);
-
-    /// <summary>What the game (Console) and the natives (printf to fd 1) print while _act runs.</summary>
-    private static string Printed(Action _act)
-    {
-        string file = Path.GetTempFileName();
-        TextWriter console = Console.Out;
-        StringWriter managed = new StringWriter();
-        int saved = Dup(1);
-        using (FileStream native = new FileStream(file, FileMode.Open, FileAccess.Write))
-        {
-            Dup2((int)native.SafeFileHandle.DangerousGetHandle(), 1);
-            Console.SetOut(managed);
-            try { _act(); }
-            finally { Dup2(saved, 1); Close(saved); Console.SetOut(console); }
-        }
-        string text = managed + File.ReadAllText(file);
-        File.Delete(file);
-        return text;
-    }
 
     private AudioSource[] Sources { get { return mCore.mCameraObject.GetComponents<AudioSource>(); } }
 

@@ -141,9 +141,9 @@ public class SceneTests : GameTest
                 MainMenuManager.RoomAnimSet lamp = new MainMenuManager.RoomAnimSet { mTargetObject = rooms[i].gameObject, mObjectAnimSets = new List<MainMenuManager.RoomObjectAnimSet> { set } };
                 mMainMenu.mRoomAnims.Add(new MainMenuManager.RoomAnims { mRoomId = "room" + (i + 1), mAnimSets = new List<MainMenuManager.RoomAnimSet> { lamp } });
             }
-            menuKitten = Thing("menuKitten", mMainMenu.transform, new Vector3(-3f, 0f, 8f), true);
+            menuKitten = mMainMenu.mKittenMainMenu.gameObject;
             Cat(menuKitten, AchievementManager.CatPosition.MAIN_MENU, menuKitten.collider);
-            menuKitten.AddComponent<KittenMainMenu>().mOnKittenMainMenu += () => ++kittenTouched;
+            mMainMenu.mKittenMainMenu.mOnKittenMainMenu += () => ++kittenTouched;
         });
         OnLoad("level_", () =>
         {
@@ -155,6 +155,7 @@ public class SceneTests : GameTest
         ToMainMenu();
         Tap(ScreenOf(menuKitten.transform.position));
         Assert.Equal(1, kittenTouched);
+        Assert.DoesNotContain("Exception", Printed(() => Run(2.5f)));
 
         Click("Play");
         RunUntil(() => Current<ComicsScreen>() != null);
@@ -383,6 +384,15 @@ public class SceneTests : GameTest
         Assert.Equal(new[] { (4, 1, 1600, 5) }, profile.GetDoneLevels(2).Select(r => (r.mLevel, r.mRavelsCount, r.mScore, r.mSeconds)));
         Assert.Equal(3000, profile.CurScores);
         Assert.Equal(5, profile.GetCurStars(0, 5));
+
+        ProfileManager.Instance.AddNewProfile(new ProfileManager.Profile(new ProfileManager.GameResult()) { mId = "Bob" });
+        Assert.True(ProfileManager.Instance.GetCurProfile().AddLevelDone(1, 0, 1, 900, 20));
+        ProfileManager.Instance.SaveProfile();
+        PlayerPrefs.Save();
+        Boot();
+        Assert.Equal("Bob", ProfileManager.Instance.GetCurProfile().mId);
+        Assert.Equal(900, ProfileManager.Instance.GetCurProfile().CurScores);
+        Assert.Equal("story:0-0/2/1400/40 :2-4/1/1600/5 :", PlayerPrefs.GetString("Player_progress"));
     }
 
     [Fact]
@@ -444,6 +454,7 @@ public class SceneTests : GameTest
         Frame();
         Assert.True(anim.IsPlaying("yawn") && anim.IsPlaying(previous));
         Assert.Equal(AnimationBlendMode.Additive, anim["yawn"].blendMode);
+        Assert.True(anim["yawn"].layer > anim[previous].layer);
 
         cat.PlayAnimation(AnimationManager.State.ON_TRIGGER_ENTER);
         Run(2f);
