@@ -15,6 +15,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected const float mFrameTime = 1f / 30f;
+    protected static readonly Vector2 mCentre = new Vector2(512, 384);
 
     protected GameObject mCoreObject;
     protected Core mCore;
@@ -175,16 +176,32 @@ public abstract class GameTest : IDisposable
         WaitFor<StartScreen>();
     }
 
-    /// <summary>Play from the main menu to the level picker of episode 0, past the comics the first time.</summary>
-    protected void ToLevels()
+    /// <summary>Play to the episode picker, its camera settled; gives which doors EpisodeScreen.Start left closed.</summary>
+    protected bool[] ToEpisodes()
     {
         ToMainMenu();
         Click("Play");
         RunUntil(() => Current<ComicsScreen>() != null || Current<EpisodeScreen>() != null);
-        if (Current<ComicsScreen>() != null) { Tap(new Vector2(512, 384)); }
+        if (Current<ComicsScreen>() != null) { Tap(mCentre); }
+        RunUntil(() => Current<EpisodeScreen>() != null);
+        Frame(2);
+        bool[] closed = mMainMenu.mDoors.Select(d => d.GetComponent<EpisodeDoor>().mClosed.activeSelf).ToArray();
         WaitFor<EpisodeScreen>();
-        Run(1f);
-        Tap(new Vector2(512, 384));
+        RunUntil(mMainMenu.IsStay);
+        return closed;
+    }
+
+    protected void TapDoor()
+    {
+        RunUntil(mMainMenu.IsStay);
+        Tap(mCentre);
+    }
+
+    /// <summary>Play from the main menu to the level picker of episode 0, past the comics the first time.</summary>
+    protected void ToLevels()
+    {
+        ToEpisodes();
+        TapDoor();
         WaitFor<LevelsScreen>();
     }
 
@@ -198,7 +215,7 @@ public abstract class GameTest : IDisposable
     /// <summary>Drags from the ravel towards the camera and lets go: a kick of full strength.</summary>
     protected void Kick()
     {
-        Engine.Mouse(EventType.MouseDown, new Vector2(512, 384));
+        Engine.Mouse(EventType.MouseDown, mCentre);
         Frame();
         Engine.Mouse(EventType.MouseDrag, new Vector2(512, 200));
         Frame();
@@ -212,6 +229,21 @@ public abstract class GameTest : IDisposable
         mLevel.mRavel.transform.position = mLevel.mKitten.transform.position;
         mLevel.mRavel.SendMessage("OnTriggerEnter", mLevel.mKitten.collider);
         mLevel.mKitten.SendMessage("OnTriggerEnter", mLevel.mRavel.collider);
+    }
+
+    /// <summary>Kicks _ravels times, the last one reaching the kitten, and waits for the result screen.</summary>
+    protected void Win(int _ravels)
+    {
+        for (int i = 1; i < _ravels; ++i)
+        {
+            Kick();
+            Frame();
+            mLevel.mRavel.rigidbody.velocity = Vector3.zero;
+            Frame(2);
+        }
+        Kick();
+        Catch();
+        WaitFor<LevelResultScreen>();
     }
 
     private void OnSceneLoaded(string _scene)
@@ -286,8 +318,7 @@ public abstract class GameTest : IDisposable
             doors[i].transform.parent = menu.transform;
             doors[i].transform.position = new Vector3(Mathf.Sin(angle), 0f, Mathf.Cos(angle)) * 10f;
             doors[i].AddComponent<BoxCollider>().size = new Vector3(2f, 4f, 2f);
-            Animation anim = doors[i].AddComponent<Animation>();
-            foreach (string clip in new[] { "doors_open01", "doors_close01", "doors_glow" }) { anim.AddClip(new AnimationClip { length = 0.3f }, clip); }
+            Anim(doors[i], "doors_open01:0.3", "doors_close01:0.3", "doors_glow:0.3");
             EpisodeDoor door = doors[i].AddComponent<EpisodeDoor>();
             door.mCurEpisode = i;
             door.mClosed = new GameObject("closed");

@@ -15,7 +15,6 @@ using Object = UnityEngine.Object;
 public class LevelTests : GameTest, IDisposable
 {
     private const string mWaypoints = "Assets/Resources/Xml/Waypoints/level_1_1.xml";
-    private static readonly Vector2 mCentre = new Vector2(512, 384);
 
     void IDisposable.Dispose()
     {
@@ -30,42 +29,6 @@ public class LevelTests : GameTest, IDisposable
     {
         for (int i = 0; i < _count; ++i) { Profile.AddLevelDone(_episode, i, 1, _score, 60); }
         ProfileManager.Instance.SaveProfile();
-    }
-
-    /// <summary>Play to the episode picker, its camera settled; gives which doors EpisodeScreen.Start left closed.</summary>
-    private bool[] ToEpisodes()
-    {
-        ToMainMenu();
-        Click("Play");
-        RunUntil(() => Current<ComicsScreen>() != null || Current<EpisodeScreen>() != null);
-        if (Current<ComicsScreen>() != null) { Tap(mCentre); }
-        RunUntil(() => Current<EpisodeScreen>() != null);
-        Frame(2);
-        bool[] closed = mMainMenu.mDoors.Select(d => d.GetComponent<EpisodeDoor>().mClosed.activeSelf).ToArray();
-        WaitFor<EpisodeScreen>();
-        RunUntil(mMainMenu.IsStay);
-        return closed;
-    }
-
-    private void TapDoor()
-    {
-        RunUntil(mMainMenu.IsStay);
-        Tap(mCentre);
-    }
-
-    /// <summary>Kicks _ravels times, the last one reaching the kitten, and waits for the result screen.</summary>
-    private void Win(int _ravels)
-    {
-        for (int i = 1; i < _ravels; ++i)
-        {
-            Kick();
-            Frame();
-            mLevel.mRavel.rigidbody.velocity = Vector3.zero;
-            Frame(2);
-        }
-        Kick();
-        Catch();
-        WaitFor<LevelResultScreen>();
     }
 
     /// <summary>Clicks a button that closes the current screen and waits for the next one to show.</summary>

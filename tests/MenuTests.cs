@@ -157,9 +157,7 @@ public class MenuTests : GameTest
         Click("Back");
         ToLevels();
         ToLevel();
-        Kick();
-        Catch();
-        RunUntil(() => Current<LevelResultScreen>() != null);
+        Win(1);
 
         Application.Quit();
         Boot();

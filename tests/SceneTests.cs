@@ -43,13 +43,6 @@ public class SceneTests : GameTest
         Application.internetReachability = _offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
     }
 
-    private void Win()
-    {
-        Kick();
-        Catch();
-        RunUntil(() => Current<LevelResultScreen>() != null);
-    }
-
     [Fact]
     public void J18_AnAchievementPopsUpAndReachesGameCenterOnResumeWhenItWasAway()
     {
@@ -72,20 +65,15 @@ public class SceneTests : GameTest
     {
         ToLevels();
         ToLevel();
-        Kick();
-        Frame();
-        mLevel.mRavel.rigidbody.velocity = Vector3.zero;
-        Frame(2);
-        Win();
+        Win(2);
         int first = ProfileManager.Instance.GetCurProfile().CurScores;
         Assert.Equal(new[] { (mHall, (long)first), (mTotal, (long)first) }, Social.ReportedScores.Select(p => (p.Key, p.Value)));
 
         Social.ReportedScores.Clear();
         Offline(true);
-        WaitFor<LevelResultScreen>();
         Click("replay");
         WaitFor<GameScreen>();
-        Win();
+        Win(1);
         int record = ProfileManager.Instance.GetCurProfile().CurScores;
         Assert.True(record > first);
         Assert.Empty(Social.ReportedScores);
@@ -159,7 +147,7 @@ public class SceneTests : GameTest
 
         Click("Play");
         RunUntil(() => Current<ComicsScreen>() != null);
-        Tap(new Vector2(512, 384));
+        Tap(mCentre);
         WaitFor<EpisodeScreen>();
         Run(1f);
         Assert.True(rooms[0].IsPlaying("stay"));
@@ -177,7 +165,7 @@ public class SceneTests : GameTest
         Tap(ScreenOf(roomKitten.transform.position));
         Assert.Equal(5, PlayerPrefs.GetInt("kitty_progress"));
 
-        Tap(new Vector2(512, 384));
+        Tap(mCentre);
         WaitFor<LevelsScreen>();
         ToLevel();
         Assert.True(levelCat.GetComponent<Animation>().IsPlaying("sleep"));
