@@ -69,10 +69,10 @@ public static class Player
         switch (words[0])
         {
             case "click":
-                if (Press(words[1])) { RunFrame(); Release(words[1]); }
+                if (Press(words[1])) { RunFrame(); Release(); }
                 break;
             case "hold":
-                if (Press(words[1])) { RunFor(Seconds(words[2])); Release(words[1]); }
+                if (Press(words[1])) { RunFor(Seconds(words[2])); Release(); }
                 break;
             case "wait":
                 RunFor(Seconds(words[1]));
@@ -114,7 +114,7 @@ public static class Player
         return true;
     }
 
-    private static void Release(string _name)
+    private static void Release()
     {
         Engine.Mouse(EventType.MouseUp, Input.mousePosition);
         RunFrame();
