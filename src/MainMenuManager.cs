@@ -28,6 +28,7 @@ public class MainMenuManager : MonoBehaviour
 	private bool mReleased = true;
 	private bool mImmediateRoomSwitch = false;
 	private float mReleaseTime = 0f;
+	private bool mRoomSeted = false;
 	private GameObject mCurDoor = null;
 	private RoomAnims mCurRoomAnims = null;
 
@@ -281,8 +282,9 @@ public class MainMenuManager : MonoBehaviour
 				else
 				{
 					newRotOffset = mCurRotOffset = 0f;
-					if( mOnRoomSeted != null )
+					if( mOnRoomSeted != null && mRoomSeted == false )
 						mOnRoomSeted( mCurRoomNum - 1 );
+					mRoomSeted = true;
 				}
 			}
 			else
@@ -325,8 +327,9 @@ public class MainMenuManager : MonoBehaviour
 				{
 					SetCurRoomNum( mTargetRoomNum );
 					newRotOffset = mCurRotOffset = 0f;
-					if( mOnRoomSeted != null )
+					if( mOnRoomSeted != null && mRoomSeted == false )
 						mOnRoomSeted( mCurRoomNum - 1 );
+					mRoomSeted = true;
 				}
 			}
 		}
@@ -453,6 +456,8 @@ public class MainMenuManager : MonoBehaviour
 	{
 		mReleased = true;
 		mReleaseTime = Time.time;
+		// The room-settled callback goes once for each release.
+		mRoomSeted = false;
 
 		// A drag of more than 5 degrees commits to the neighbouring room; anything less springs
 		// back.
