@@ -476,10 +476,10 @@ public class GameManager : MonoBehaviour
 		mTimeWatch = false;
 	}
 
-	private void OnKittenRavel( bool _catсhed )
+	private void OnKittenRavel( bool _catched )
 	{
 		mTimeWatch = false;
-		if( _catсhed )
+		if( _catched )
 		{
 			if( SoundSystem.Instance != null )
 			{
