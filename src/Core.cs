@@ -474,17 +474,17 @@ public class Core : MonoBehaviour
     {
         if (_time.TotalMinutes > 5)
         {
-            mAchievementManager.AchievementDone("com.zalrizo.wakethecat.sleepy");
+            mAchievementManager.AchievementDone(AchievementManager.MORE_THEN_5_MIN);
         }
         if (_time.TotalSeconds < 5)
         {
-            mAchievementManager.AchievementDone("com.zalrizo.wakethecat.catlike");
+            mAchievementManager.AchievementDone(AchievementManager.LESS_THEN_5_SEC);
         }
 
         // Winning below mStarScores1 means zero stars.
         if (GetStarsCount(_score) == 0)
         {
-            mAchievementManager.AchievementDone("com.zalrizo.wakethecat.nevergivup");
+            mAchievementManager.AchievementDone(AchievementManager.LEVEL_FOR_ZERO_STARS);
         }
             
         IList<ProfileManager.LevelResult> results = ProfileManager.Instance.GetCurProfile().GetDoneLevels(mCurEpisode);
@@ -657,7 +657,7 @@ public class Core : MonoBehaviour
         }
         else if (selection == "Credits")
         {
-            mAchievementManager.AchievementDone("com.zalrizo.wakethecat.curiosity");
+            mAchievementManager.AchievementDone(AchievementManager.LOOK_TO_CREDITS);
 
             _screenData = new GameScreenData();
             this.ShowScreen<CreditsScreen>(_screenData);

@@ -178,7 +178,7 @@ public class GameManager : MonoBehaviour
 			}
 			OptionsManager.Instance.SaveOptions();
 		}
-		AchievementManager.Instance.AchievementDone( "com.zalrizo.wakethecat.hint" );
+		AchievementManager.Instance.AchievementDone( AchievementManager.USE_HELP );
 		ShowTargetWaypoints();
 	}
 
@@ -335,7 +335,7 @@ public class GameManager : MonoBehaviour
 		   && Time.time - mStartWatchTime >= TIME_NONSTOPABLE_TO_ACHIEVEMENT )
 		{
 			mTimeWatch = false;
-			AchievementManager.Instance.AchievementDone( "com.zalrizo.wakethecat.perpetual" );
+			AchievementManager.Instance.AchievementDone( AchievementManager.MOVING_30_SEC );
 		}
 		if( mCurWaypoints != null
 		   && mCurWaypoints.Count > 0
@@ -461,7 +461,7 @@ public class GameManager : MonoBehaviour
 	{
 		if( UsedRavels == 33 )
 		{
-			AchievementManager.Instance.AchievementDone( "com.zalrizo.wakethecat.neversurrender" );
+			AchievementManager.Instance.AchievementDone( AchievementManager.RAVEL_LOST_33 );
 		}
 		mTimeWatch = false;
 		mKitten.RavelLost();
