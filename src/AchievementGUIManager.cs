@@ -7,13 +7,13 @@ using UnityEngine;
 /// </summary>
 public class AchievementGUIManager : MonoBehaviour
 {
-    private UnityEngine.Object mPrefab = default(UnityEngine.Object);
-    private Dictionary<string, AchievementData> mAchievementsData = default(Dictionary<string, AchievementData>);
+    private UnityEngine.Object mPrefab;
+    private Dictionary<string, AchievementData> mAchievementsData;
 
-    private GameObject mGUIObject = default(GameObject);
-    private GuiPanel mGUIObjectPanel = default(GuiPanel);
-    private Queue<string> mAchievementsQueue = default(Queue<string>);
-    private AchievementGUIManager.GUIState mGUIState = default(AchievementGUIManager.GUIState);
+    private GameObject mGUIObject;
+    private GuiPanel mGUIObjectPanel;
+    private Queue<string> mAchievementsQueue;
+    private GUIState mGUIState;
 
     /// <summary>
     /// ShowAchievement must not run before this, because the queue is created here.
@@ -65,19 +65,19 @@ public class AchievementGUIManager : MonoBehaviour
         // start clip, SHOW plays the end clip, and HIDE destroys the pop-up.
         if(mGUIObject != null && !mGUIObjectPanel.AnimationPlaying)
         {
-            if(mGUIState == AchievementGUIManager.GUIState.NONE)
+            if(mGUIState == GUIState.NONE)
             {
                 mGUIObjectPanel.PlayAnimation(mGUIObjectPanel.mStartAnimation);
-                mGUIState = AchievementGUIManager.GUIState.SHOW;
+                mGUIState = GUIState.SHOW;
             }
-            else if(mGUIState == AchievementGUIManager.GUIState.SHOW)
+            else if(mGUIState == GUIState.SHOW)
             {
                 mGUIObjectPanel.PlayAnimation(mGUIObjectPanel.mEndAnimation);
-                mGUIState = AchievementGUIManager.GUIState.HIDE;
+                mGUIState = GUIState.HIDE;
             }
-            else if(mGUIState == AchievementGUIManager.GUIState.HIDE)
+            else if(mGUIState == GUIState.HIDE)
             {
-                mGUIState = AchievementGUIManager.GUIState.NONE;
+                mGUIState = GUIState.NONE;
                 Destroy(mGUIObject);
                 mGUIObject = null;
                 mGUIObjectPanel = null;

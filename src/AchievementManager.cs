@@ -64,11 +64,11 @@ public class AchievementManager
         EPISODE_SCREEN  = 0x4,
     }
 
-    private static AchievementManager mInstance = default(AchievementManager);
+    private static AchievementManager mInstance;
 
-    private AchievementGUIManager mGuiManager = default(AchievementGUIManager);
+    private AchievementGUIManager mGuiManager;
 
-    private List<string> mAcceptedAchievements = default(List<string>);
+    private List<string> mAcceptedAchievements;
 
     private int mPushes;
 

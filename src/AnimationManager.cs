@@ -24,8 +24,8 @@ public class AnimationManager : MonoBehaviour
 
         public bool mWithBlendAnimations;
         public bool mWithHeadRotation;
-        public bool mDontPlayTwice = default(bool);
-        public bool mPlayOnClick = default(bool);
+        public bool mDontPlayTwice;
+        public bool mPlayOnClick;
     }
 
     [Serializable]
@@ -39,29 +39,29 @@ public class AnimationManager : MonoBehaviour
         FOR_CLICK = 5,
     }
 
-    public List<AnimationData> mAnimationDatas = default(List<AnimationData>);
+    public List<AnimationData> mAnimationDatas;
 
-    private Animation mAnimation = default(Animation);
+    private Animation mAnimation;
 
-    private Dictionary<State, List<AnimationData>> mAnimationDatasMap = default(Dictionary<State, List<AnimationData>>);
+    private Dictionary<State, List<AnimationData>> mAnimationDatasMap;
 
-    private State mCurState = default(State);
-    private AnimationData mCurAnimationData = default(AnimationData);
-    private AnimationData mCurBlendAnimationData = default(AnimationData);
+    private State mCurState;
+    private AnimationData mCurAnimationData;
+    private AnimationData mCurBlendAnimationData;
 
-    private string mLastBlendAnimationId = default(string);
-    private string mLastClickAnimationId = default(string);
-    private string mLastAnimationId = default(string);
+    private string mLastBlendAnimationId;
+    private string mLastClickAnimationId;
+    private string mLastAnimationId;
 
-    private float mBlendAnimDoneTime = default(float);
+    private float mBlendAnimDoneTime;
 
-    public Collider mTouchCollider = default(Collider);
+    public Collider mTouchCollider;
 
-    public AchievementManager.CatPosition mCatLocation = default(AchievementManager.CatPosition);
+    public AchievementManager.CatPosition mCatLocation;
 
-    private bool mClickAnimation = default(bool);
+    private bool mClickAnimation;
 
-    public OnChangeAnimation mOnChangeAnimation = default(OnChangeAnimation);
+    public OnChangeAnimation mOnChangeAnimation;
 
     /// <summary>
     /// Must succeed before PlayAnimation(State) is called, since that reads the map created here.

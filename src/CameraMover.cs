@@ -7,17 +7,17 @@ using UnityEngine;
 /// </summary>
 public class CameraMover : MonoBehaviour
 {
-    public Vector3 mLookTo = default(Vector3);
-    public float mDistance = default(float);
+    public Vector3 mLookTo;
+    public float mDistance;
     public float mSpeed = 3f;
 
-    public Vector3 mNextCamPosition = default(Vector3);
-    public Vector3 mLookPoint = default(Vector3);
-    private Vector3? mMousePrevPos = default(Vector3?);
-    private Camera mCamera = default(Camera);
+    public Vector3 mNextCamPosition;
+    public Vector3 mLookPoint;
+    private Vector3? mMousePrevPos;
+    private Camera mCamera;
 
-    public Rect mFloatZone = default(Rect);
-    private bool mHold = default(bool);
+    public Rect mFloatZone;
+    private bool mHold;
 
     public void MoveTo(Vector3 _toPoint)
     {

@@ -6,8 +6,8 @@ using UnityEngine;
 /// </summary>
 public class Freezer : MonoBehaviour
 {
-    public bool mLockPos = default(bool);
-    public bool mLockRot = default(bool);
+    public bool mLockPos;
+    public bool mLockRot;
 
     private Vector3 mPos;
     private Vector3 mRot;
