@@ -156,7 +156,7 @@ public class Core : MonoBehaviour
 
         mLastScreenData = _screenData;
 
-        mCurGameScreen = gameObject.AddComponent<T>() as BaseGameScreen;
+        mCurGameScreen = gameObject.AddComponent<T>();
         // The handler is registered before SetData, so a completion raised during SetData is still
         // routed.
         mCurGameScreen.AddScreenDoneHandler(OnScreenDone);
@@ -435,7 +435,7 @@ public class Core : MonoBehaviour
                 int levelsCount = 0;
                 int levelNumber = 1;
                 int starsCount = 0;
-                for (int i = 0; i < (int)(mLevels.Episodes.Count); i++)
+                for (int i = 0; i < mLevels.Episodes.Count; i++)
                 {
                     levelsCount += mLevels.Episodes[i].Levels.Count;
                     IList<ProfileManager.LevelResult> doneLevels = ProfileManager.Instance.GetCurProfile().GetDoneLevels(i);

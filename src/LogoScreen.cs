@@ -34,7 +34,7 @@ public class LogoScreen : BaseGameScreen
         // matches no branch and loads from the base folder.
         if(logoName == "Zalrizo" )
         {
-            float aspect = (float)Screen.width/(float)Screen.height;
+            float aspect = (float)Screen.width/Screen.height;
 
             if(aspect > 1.7)
             {
@@ -54,9 +54,9 @@ public class LogoScreen : BaseGameScreen
             // Screen size converted to GUI units, with the rect centred on the origin so it fills
             // the screen.
             int width = (int)(Screen.width/Core.YRate);
-            int heigh = (int)(Screen.height/Core.YRate);
+            int height = (int)(Screen.height/Core.YRate);
 
-            mPanel.mGuiRect = new Rect((int)(-width/2), (int)(-heigh/2), width, heigh);
+            mPanel.mGuiRect = new Rect(-width/2, -height/2, width, height);
         }
         else
         {

@@ -10,7 +10,7 @@ public class Tutorial_1_1 : MonoBehaviour
 	void Start () 
 	{
 		// A Kitten must exist in the scene, or the subscription throws.
-		mKitten = (Kitten)FindObjectOfType(typeof(Kitten)) as Kitten;
+		mKitten = FindObjectOfType(typeof(Kitten)) as Kitten;
 		mKitten.mOnRavel += OnRavel;
 		// Called once directly so the hint starts without waiting for a ravel event.
 		OnRavel(false);
