@@ -90,8 +90,7 @@ public class CameraMover : MonoBehaviour
         {
             // Moves by a fraction of the remaining distance each frame, so the motion slows near
             // the target.
-            Vector3 mNewPos = Vector3.Lerp(transform.position, mNextCamPosition, Time.deltaTime * mSpeed);
-            transform.position = mNewPos;
+            transform.position = Vector3.Lerp(transform.position, mNextCamPosition, Time.deltaTime * mSpeed);
             
             // Snaps once within about 0.03 units, otherwise the Lerp would keep approaching
             // forever.

@@ -229,7 +229,7 @@ public class MainMenuManager : MonoBehaviour
 		}
 
 		if( mKittenMainMenu != null )
-			mKittenMainMenu.mOnKittenMainMenu += new KittenMainMenu.VoidDelegate( this.OnKittenMainMenu );
+			mKittenMainMenu.mOnKittenMainMenu += OnKittenMainMenu;
 	}
 
 	public void OnDisable()

@@ -192,12 +192,10 @@ public class SoundSystem : MonoBehaviour
 			return;
 		}
 		
-		int num = 0;
 		foreach (var s in toStop)
 		{
 			s.Stop();
 			s.loop = false;
-			num++;
 		}
 		
 		// Untracked at once, so IsPlaying turns false without waiting for Update.
