@@ -209,12 +209,12 @@ public class AnimationManager : MonoBehaviour
 
     private AnimationData GenerateAnimation(State _state)
     {
-        List<AnimationData> idleAnimations;
-        if(mAnimationDatasMap.TryGetValue(_state, out idleAnimations))
+        List<AnimationData> stateAnimations;
+        if(mAnimationDatasMap.TryGetValue(_state, out stateAnimations))
         {
             List<AnimationData> possibleAnims = new List<AnimationData>();
 
-            foreach(AnimationData curAnimData in idleAnimations)
+            foreach(AnimationData curAnimData in stateAnimations)
             {
                 // mDontPlayTwice excludes the id last picked for the same group. Blend, click and
                 // all other states each keep their own last id.
@@ -252,12 +252,12 @@ public class AnimationManager : MonoBehaviour
             // A random threshold keeps the clips whose weight reaches it, and one of them is then
             // picked evenly. With weights 1 and 3, the weight-1 clip wins with chance 1/3 × 1/2 =
             // 1/6.
-            List<AnimationData> possibleAnim2 = possibleAnims.Where(anim => anim.mWeight >= curWeight).ToList();
+            List<AnimationData> heavyEnoughAnims = possibleAnims.Where(anim => anim.mWeight >= curWeight).ToList();
 
-            if(possibleAnim2.Count > 0)
+            if(heavyEnoughAnims.Count > 0)
             {
                 // The int Range excludes its upper bound, so the index is always valid.
-                AnimationData anim = possibleAnim2[(UnityEngine.Random.Range(0, possibleAnim2.Count))];
+                AnimationData anim = heavyEnoughAnims[(UnityEngine.Random.Range(0, heavyEnoughAnims.Count))];
 
                 if(_state == State.FOR_BLEND)
                 {

@@ -83,11 +83,11 @@ public class LogoScreen : BaseGameScreen
                     mCurState = State.MIDDLE;
                     // The hold counts wall-clock time, which Time.timeScale does not affect; the
                     // fades use scaled deltaTime.
-                    mNow = System.DateTime.Now.AddSeconds(mPictureTime);
+                    mHoldEndTime = System.DateTime.Now.AddSeconds(mPictureTime);
                 }
                 break;
             case State.MIDDLE:
-                if (System.DateTime.Now > mNow)
+                if (System.DateTime.Now > mHoldEndTime)
                     mCurState = State.END;
                 break;
             case State.END:
@@ -116,6 +116,6 @@ public class LogoScreen : BaseGameScreen
 
     private const double mPictureTime = 1d;
     private GuiPanel mPanel;
-    private System.DateTime mNow;
+    private System.DateTime mHoldEndTime;
     private State mCurState;
 }

@@ -21,11 +21,11 @@ public class Tutorial_1_1 : MonoBehaviour
 		if (!_done)
 		{
 			mAnimationName = "HandTutor1";
-			mTemtAnimation = mHandAnimation;
-			if(mTemtAnimation != null)
+			mTempAnimation = mHandAnimation;
+			if(mTempAnimation != null)
 		    {		
-				mTemtAnimation[mAnimationName].wrapMode = WrapMode.Loop;
-			    mTemtAnimation.Play(mAnimationName);
+				mTempAnimation[mAnimationName].wrapMode = WrapMode.Loop;
+			    mTempAnimation.Play(mAnimationName);
 			}
 		}
 	}
@@ -38,26 +38,26 @@ public class Tutorial_1_1 : MonoBehaviour
             return;
         }
 
-        if (Event.current.type == EventType.MouseDown && mTemtAnimation != null)
+        if (Event.current.type == EventType.MouseDown && mTempAnimation != null)
         {
             mAnimationName = "HandTutor1";
             // Switching to Once lets the current cycle end rather than cutting it off.
-            mTemtAnimation[mAnimationName].wrapMode = WrapMode.Once;
+            mTempAnimation[mAnimationName].wrapMode = WrapMode.Once;
 
             mAnimationName = "QueuedAlpha";
-            mTemtAnimation[mAnimationName].blendMode = AnimationBlendMode.Additive;
-            mTemtAnimation.PlayQueued(mAnimationName, QueueMode.PlayNow);
+            mTempAnimation[mAnimationName].blendMode = AnimationBlendMode.Additive;
+            mTempAnimation.PlayQueued(mAnimationName, QueueMode.PlayNow);
 
             mAnimationName = "HandTutor1";
 
             // Clearing the reference makes this one-shot; OnRavel(false) reassigns it and restarts
             // the loop.
-            mTemtAnimation = null;
+            mTempAnimation = null;
         }
     }
 
 
-	private Animation mTemtAnimation;
+	private Animation mTempAnimation;
 	private Kitten mKitten;
 
     public Animation mHandAnimation;
